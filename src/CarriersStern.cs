@@ -25,13 +25,13 @@ public class CarriersStern : Script
     {
         Ped player = Game.Player.Character;
         
-        // Set when any lift within 10 units is already heading down. A press then sends every lift
+        // Set when any lift within 15 units is already heading down. A press then sends every lift
         // within 15 units up, otherwise down. So each press flips direction for a player standing
         // near the lift.
         bool isAnyElevatorMovingDown = false;
         foreach (Elevator el in elevators)
         {
-            if (el.Exists() && el.IsWithinDistance(player.Position, 10.0f) && el.IsMovingDown)
+            if (el.Exists() && el.IsWithinDistance(player.Position, 15.0f) && el.IsMovingDown)
             {
                 isAnyElevatorMovingDown = true;
                 break;
