@@ -152,11 +152,19 @@ namespace StandIn
         }
 
         /// <summary>
-        /// Marks the model as not installed: it is no longer valid and can't be loaded or created.
+        /// Marks the model as not installed, so that it is no longer valid and can't be loaded or
+        /// created, or, with isMissing false, as installed again.
         /// </summary>
-        public static void MarkMissing(Model model)
+        public static void MarkMissing(Model model, bool isMissing = true)
         {
-            MissingModels.Add(model.Hash);
+            if (isMissing)
+            {
+                MissingModels.Add(model.Hash);
+            }
+            else
+            {
+                MissingModels.Remove(model.Hash);
+            }
         }
 
         /// <summary>
