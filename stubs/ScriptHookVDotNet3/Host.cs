@@ -10,6 +10,9 @@ using GTA.Math;
 
 namespace StandIn
 {
+    /// <summary>
+    /// The host's side: the one world that the API's members work on, and the frames that run it.
+    /// </summary>
     public static class Host
     {
         /// <summary>

@@ -51,7 +51,7 @@ namespace GTA
         /// </summary>
         public static void DrawMarker(MarkerType type, Vector3 position, Vector3 direction, Vector3 rotation, Vector3 scale, Color color)
         {
-            Host.Markers.Add(new Marker(type, position, scale, color));
+            Host.Markers.Add(new Marker(type, position, color));
         }
     }
 
@@ -60,17 +60,15 @@ namespace GTA
     /// </summary>
     public sealed class Marker
     {
-        internal Marker(MarkerType type, Vector3 position, Vector3 scale, Color color)
+        internal Marker(MarkerType type, Vector3 position, Color color)
         {
             Type = type;
             Position = position;
-            Scale = scale;
             Color = color;
         }
 
         public MarkerType Type { get; }
         public Vector3 Position { get; }
-        public Vector3 Scale { get; }
         public Color Color { get; }
     }
 
