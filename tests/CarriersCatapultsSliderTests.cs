@@ -47,12 +47,15 @@ public class CarriersCatapultsSliderTests : HostTest
     }
 
     [Fact]
-    public void APressFurtherThanTenUnitsFromAStartDoesNothing()
+    public void APressSpawnsACatapultOnlyWithinTenUnitsOfAStart()
     {
         At(Start1.X, Start1.Y + 11f, Start1.Z);
         Press(Control.Context);
-
         Assert.Empty(Spawned("catapult"));
+
+        At(Start1.X, Start1.Y + 9f, Start1.Z);
+        Press(Control.Context);
+        Assert.Single(Spawned("catapult"));
     }
 
     [Fact]
