@@ -70,19 +70,24 @@ public class CarriersCustomTakeoff : Script
                 Vector3 climbTarget = taxiTarget + (forward * forwardDistance);
                 climbTarget.Z += climbHeight;
                 
+                // No target vehicle or ped; mission 4 flies to the point at 100, reached within 10,
+                // at any heading, cruising at the point's height and at least climbHeight up.
                 Function.Call(
                     Hash.TASK_PLANE_MISSION,
                     lastPilot.Handle,
                     lastAircraft.Handle,
+                    0,
+                    0,
                     (float)climbTarget.X,
                     (float)climbTarget.Y,
                     (float)climbTarget.Z,
+                    4,
                     100.0f,
-                    1,
-                    lastAircraft.Model.Hash,
-                    524852,
                     10.0f,
-                    10.0f
+                    -1.0f,
+                    (int)climbTarget.Z,
+                    (int)climbHeight,
+                    false
                 );
 
                 DisplayMessage($"Jet pulling up and climbing!");
@@ -126,7 +131,7 @@ public class CarriersCustomTakeoff : Script
             Function.Call(Hash.SET_VEHICLE_ON_GROUND_PROPERLY, aircraft.Handle, true, true, false);
             aircraft.IsInvincible = true;
             Function.Call(
-                Hash.TASK_PLANE_MISSION,
+                Hash.TASK_VEHICLE_DRIVE_TO_COORD,
                 pilot.Handle,
                 aircraft.Handle,
                 (float)taxiTarget.X,
@@ -141,6 +146,9 @@ public class CarriersCustomTakeoff : Script
             );
 
             DisplayMessage($"{jetModel} spawned and taxiing!");
+            // The jet before this one is handed back to the game, which may clean it up.
+            lastAircraft?.MarkAsNoLongerNeeded();
+            lastPilot?.MarkAsNoLongerNeeded();
             lastAircraft = aircraft;
             lastPilot = pilot;
             isClimbing = false;

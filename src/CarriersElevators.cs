@@ -289,12 +289,13 @@ public class CarriersElevators : Script
                 return;
 
             Function.Call(Hash.REQUEST_SCRIPT_AUDIO_BANK, soundSet, false);
-            // The sound is attached to the prop, so it follows the deck. A result of -1 leaves
-            // isSoundPlaying false, which means the next frame tries again.
-            soundId = Function.Call<int>(Hash.PLAY_SOUND_FROM_ENTITY, -1, soundName, elevatorProp.Handle, soundSet, true, 0);
+            // The sound is attached to the prop, so it follows the deck. An id of -1 (none free)
+            // plays nothing and leaves isSoundPlaying false, which means the next frame tries again.
+            soundId = Function.Call<int>(Hash.GET_SOUND_ID);
 
             if (soundId != -1)
             {
+                Function.Call(Hash.PLAY_SOUND_FROM_ENTITY, soundId, soundName, elevatorProp.Handle, soundSet, true, 0);
                 isSoundPlaying = true;
             }
         }
@@ -304,6 +305,7 @@ public class CarriersElevators : Script
             if (soundId != -1)
             {
                 Function.Call(Hash.STOP_SOUND, soundId);
+                Function.Call(Hash.RELEASE_SOUND_ID, soundId);
                 soundId = -1;
             }
             isSoundPlaying = false;

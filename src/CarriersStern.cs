@@ -222,11 +222,12 @@ public class CarriersStern : Script
         {
             if (elevatorProp == null || !elevatorProp.Exists()) return;
             Function.Call(Hash.REQUEST_SCRIPT_AUDIO_BANK, soundSet, false);
-            soundId = Function.Call<int>(Hash.PLAY_SOUND_FROM_ENTITY, -1, soundName, elevatorProp.Handle, soundSet, true, 0);
+            soundId = Function.Call<int>(Hash.GET_SOUND_ID);
             // The playing flag stays false if no sound id comes back, so start is retried on each
             // moving tick.
             if (soundId != -1)
             {
+                Function.Call(Hash.PLAY_SOUND_FROM_ENTITY, soundId, soundName, elevatorProp.Handle, soundSet, true, 0);
                 isSoundPlaying = true;
             }
         }
@@ -236,6 +237,7 @@ public class CarriersStern : Script
             if (soundId != -1)
             {
                 Function.Call(Hash.STOP_SOUND, soundId);
+                Function.Call(Hash.RELEASE_SOUND_ID, soundId);
                 soundId = -1;
             }
             isSoundPlaying = false;

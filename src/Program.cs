@@ -38,6 +38,7 @@ public class CarriersIPLs : Script
     public CarriersIPLs()
     {
         Tick += OnTick;
+        Aborted += OnAborted;
 
         carrierBlips = new Blip[2];
         // One blip per carrier location; index order has no meaning beyond pairing with the loop
@@ -66,19 +67,22 @@ public class CarriersIPLs : Script
         loadCounter++;
 
         // At 300 ticks this runs once, since unsubscribing stops further calls; the IPLs stay
-        // requested but the blips vanish.
+        // requested and the blips stay until the script is aborted.
         if (loadCounter >= maxLoadFrames)
         {
-            foreach (var blip in carrierBlips)
-            {
-                // Guards against a blip already removed elsewhere before the cutoff.
-                if (blip.Exists())
-                {
-                    blip.Delete();
-                }
-            }
-
             Tick -= OnTick;
+        }
+    }
+
+    private void OnAborted(object sender, EventArgs e)
+    {
+        foreach (var blip in carrierBlips)
+        {
+            // Guards against a blip already removed elsewhere before the abort.
+            if (blip.Exists())
+            {
+                blip.Delete();
+            }
         }
     }
 }

@@ -23,6 +23,7 @@ public class CarriersElevatorsTests : HostTest
         Host.Run(300);
         Assert.Equal(3.6613f, deck.Position.Z);
         Assert.Null(Host.SoundOn(deck));
+        Assert.Empty(Host.SoundIds);
 
         Press(Control.PhoneRight, 18300);
         Assert.Equal("subtitle: Moving Zancudo Carrier Elevator Up", Host.Shown[1]);

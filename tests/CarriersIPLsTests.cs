@@ -6,7 +6,7 @@ using Xunit;
 public class CarriersIPLsTests : HostTest
 {
     [Fact]
-    public void LoadsTheIplsAndShowsBothCarrierBlipsUntilTick300()
+    public void LoadsTheIplsAndShowsBothCarrierBlipsUntilAborted()
     {
         Host.Run(Host.FrameMs);
 
@@ -21,10 +21,10 @@ public class CarriersIPLsTests : HostTest
             Assert.False(blip.IsShortRange);
         });
 
-        Host.Run(298 * Host.FrameMs);
+        Host.Run(1000 * Host.FrameMs);
         Assert.Equal(2, Host.Blips.Count);
-        Host.Run(Host.FrameMs);
-        Assert.Empty(Host.Blips);
         Assert.Equal(17, Host.Ipls.Count);
+        Host.AbortAll();
+        Assert.Empty(Host.Blips);
     }
 }

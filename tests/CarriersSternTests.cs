@@ -21,6 +21,7 @@ public class CarriersSternTests : HostTest
         Host.Run(1000);
         Assert.Equal(-0.929f, lift.Position.Z);
         Assert.Null(Host.SoundOn(lift));
+        Assert.Empty(Host.SoundIds);
 
         Press(Control.PhoneRight, 13000);
         Assert.Equal("subtitle: Moving Cayo Carrier Stern Elevator Elevator Up", Host.Shown[1]);

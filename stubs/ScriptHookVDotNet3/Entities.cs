@@ -59,6 +59,7 @@ namespace GTA
         /// </summary>
         public Vector3? TaskTarget { get; private set; }
         public float TaskSpeed { get; private set; }
+        private float taskStopRange;
 
         /// <summary>
         /// The animation it plays, as "dictionary/name"; null when none.
@@ -84,10 +85,11 @@ namespace GTA
         {
         }
 
-        internal void SetTask(Vector3 target, float speed)
+        internal void SetTask(Vector3 target, float speed, float stopRange = 0f)
         {
             TaskTarget = target;
             TaskSpeed = speed;
+            taskStopRange = stopRange;
             Animation = null;
         }
 
@@ -98,7 +100,8 @@ namespace GTA
         }
 
         /// <summary>
-        /// One frame of the movement task: straight toward the target, stopping on it.
+        /// One frame of the movement task: straight toward the target, stopping on it, or where it
+        /// is first found within the task's stop range.
         /// </summary>
         internal void MoveOneFrame()
         {
@@ -107,6 +110,11 @@ namespace GTA
                 return;
             }
             Vector3 toTarget = TaskTarget.Value - Position;
+            if (toTarget.Length() <= taskStopRange)
+            {
+                TaskTarget = null;
+                return;
+            }
             float step = TaskSpeed * Game.LastFrameTime;
             if (toTarget.Length() <= step)
             {

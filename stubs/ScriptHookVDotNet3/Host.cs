@@ -29,7 +29,7 @@ namespace StandIn
         /// </summary>
         private static Queue<Script> untickedThisFrame;
         private static string previousHelpText;
-        private static int nextSoundId;
+        private static int untrackedSounds;
 
         static Host()
         {
@@ -50,9 +50,15 @@ namespace StandIn
         public static readonly HashSet<string> AudioBanks = new HashSet<string>();
 
         /// <summary>
-        /// Playing sounds by id: the entity each plays on, and its name.
+        /// Playing sounds by id: the entity each plays on, and its name. One played with id -1 is
+        /// kept below -1, under a key that no script holds.
         /// </summary>
         public static readonly Dictionary<int, Tuple<Entity, string>> Sounds = new Dictionary<int, Tuple<Entity, string>>();
+
+        /// <summary>
+        /// Sound ids handed out and not yet released.
+        /// </summary>
+        public static readonly HashSet<int> SoundIds = new HashSet<int>();
 
         /// <summary>
         /// Markers and help text of the last frame.
@@ -88,12 +94,13 @@ namespace StandIn
             pressed.Clear();
             untickedThisFrame = null;
             previousHelpText = null;
-            nextSoundId = 0;
+            untrackedSounds = 0;
             Entities.Clear();
             Blips.Clear();
             Ipls.Clear();
             AudioBanks.Clear();
             Sounds.Clear();
+            SoundIds.Clear();
             Markers.Clear();
             HelpText = null;
             Shown.Clear();
@@ -209,10 +216,22 @@ namespace StandIn
             Entities.Remove(entity);
         }
 
-        internal static int PlaySound(string name, Entity entity)
+        /// <summary>
+        /// Hands out the lowest sound id not in use.
+        /// </summary>
+        internal static int NewSoundId()
         {
-            Sounds.Add(++nextSoundId, Tuple.Create(entity, name));
-            return nextSoundId;
+            int id = 0;
+            while (!SoundIds.Add(id))
+            {
+                id++;
+            }
+            return id;
+        }
+
+        internal static void PlaySound(int id, string name, Entity entity)
+        {
+            Sounds[id != -1 ? id : -2 - untrackedSounds++] = Tuple.Create(entity, name);
         }
 
         internal static void Show(string kind, string text)

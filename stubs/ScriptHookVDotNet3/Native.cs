@@ -19,8 +19,11 @@ namespace GTA.Native
         SET_ENTITY_COLLISION,
         SET_ENTITY_DYNAMIC,
         REQUEST_SCRIPT_AUDIO_BANK,
+        GET_SOUND_ID,
         PLAY_SOUND_FROM_ENTITY,
         STOP_SOUND,
+        RELEASE_SOUND_ID,
+        TASK_VEHICLE_DRIVE_TO_COORD,
         TASK_PLANE_MISSION,
         SET_VEHICLE_ON_GROUND_PROPERLY,
         IS_CONTROL_JUST_PRESSED,
@@ -84,9 +87,12 @@ namespace GTA.Native
             Invoke(hash, arguments);
         }
 
+        /// <summary>
+        /// Calls the native and reads its result; a native that returns nothing gives default(T).
+        /// </summary>
         public static T Call<T>(Hash hash, params InputArgument[] arguments)
         {
-            return (T)Invoke(hash, arguments);
+            return (T)(Invoke(hash, arguments) ?? default(T));
         }
 
         private static object Invoke(Hash hash, InputArgument[] arguments)
@@ -117,15 +123,27 @@ namespace GTA.Native
                 case Hash.REQUEST_SCRIPT_AUDIO_BANK:
                     Host.AudioBanks.Add(text(0));
                     return null;
+                case Hash.GET_SOUND_ID:
+                    return Host.NewSoundId();
                 case Hash.PLAY_SOUND_FROM_ENTITY:
-                    // (sound id, sound name, entity, sound set, ...): returns the new sound's id.
-                    return Host.PlaySound(text(1), entity(2));
+                    // (sound id, sound name, entity, sound set, ...): plays the sound under that id.
+                    Host.PlaySound((int)arguments[0].Value, text(1), entity(2));
+                    return null;
                 case Hash.STOP_SOUND:
                     Host.Sounds.Remove((int)arguments[0].Value);
                     return null;
+                case Hash.RELEASE_SOUND_ID:
+                    Host.SoundIds.Remove((int)arguments[0].Value);
+                    return null;
+                case Hash.TASK_VEHICLE_DRIVE_TO_COORD:
+                    // (driver, vehicle, x, y, z, speed, _, model, driving style, stop range, _): the
+                    // driver takes the vehicle there, stopping within the stop range.
+                    entity(1).SetTask(new Vector3(number(2), number(3), number(4)), number(5), number(9));
+                    return null;
                 case Hash.TASK_PLANE_MISSION:
-                    // (pilot, vehicle, x, y, z, speed, ...): the pilot flies the vehicle there.
-                    entity(1).SetTask(new Vector3(number(2), number(3), number(4)), number(5));
+                    // (pilot, vehicle, target vehicle, target ped, x, y, z, mission, speed, ...): the
+                    // pilot flies the vehicle to the point.
+                    entity(1).SetTask(new Vector3(number(4), number(5), number(6)), number(8));
                     return null;
                 case Hash.SET_VEHICLE_ON_GROUND_PROPERLY:
                     // The stand-in has no ground: the vehicle already stands where it is.
