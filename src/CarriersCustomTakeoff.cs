@@ -78,9 +78,9 @@ public class CarriersCustomTakeoff : Script
                     lastAircraft.Handle,
                     0,
                     0,
-                    (float)climbTarget.X,
-                    (float)climbTarget.Y,
-                    (float)climbTarget.Z,
+                    climbTarget.X,
+                    climbTarget.Y,
+                    climbTarget.Z,
                     4,
                     100.0f,
                     10.0f,
@@ -90,7 +90,7 @@ public class CarriersCustomTakeoff : Script
                     false
                 );
 
-                DisplayMessage($"Jet pulling up and climbing!");
+                DisplayMessage("Jet pulling up and climbing!");
                 // Latches so the climb task is issued once per jet rather than every tick near the
                 // target. It is cleared on each new spawn.
                 isClimbing = true;
@@ -134,9 +134,9 @@ public class CarriersCustomTakeoff : Script
                 Hash.TASK_VEHICLE_DRIVE_TO_COORD,
                 pilot.Handle,
                 aircraft.Handle,
-                (float)taxiTarget.X,
-                (float)taxiTarget.Y,
-                (float)taxiTarget.Z,
+                taxiTarget.X,
+                taxiTarget.Y,
+                taxiTarget.Z,
                 100.0f,
                 1,
                 aircraft.Model.Hash,
