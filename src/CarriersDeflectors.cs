@@ -278,23 +278,23 @@ public class CarriersDeflectors : Script
             return;
         }
 
-        Prop trapDeflector = World.CreateProp(model, deflector.SpawnPosition, true, false);
-        if (trapDeflector == null || !trapDeflector.Exists())
+        Prop prop = World.CreateProp(model, deflector.SpawnPosition, true, false);
+        if (prop == null || !prop.Exists())
         {
             ShowNotification("Failed to create prop.");
             return;
         }
 
-        trapDeflector.Heading = deflector.SpawnHeading;
+        prop.Heading = deflector.SpawnHeading;
         // The deflector is frozen so it stays in place. Animation moves it by direct position and
         // rotation writes.
-        Function.Call(Hash.FREEZE_ENTITY_POSITION, trapDeflector.Handle, true);
-        trapDeflector.IsInvincible   = true;
+        Function.Call(Hash.FREEZE_ENTITY_POSITION, prop.Handle, true);
+        prop.IsInvincible   = true;
 
-        deflector.Prop = trapDeflector;
+        deflector.Prop = prop;
         // Read back after the heading is set, so lowering restores this exact spawn transform.
-        deflector.OriginalPosition = trapDeflector.Position;
-        deflector.OriginalRotation = trapDeflector.Rotation;
+        deflector.OriginalPosition = prop.Position;
+        deflector.OriginalRotation = prop.Rotation;
 
         // Unlike the elevator, the model is released right after spawning. Each respawn requests
         // it again.
