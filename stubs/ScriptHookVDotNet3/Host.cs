@@ -29,7 +29,6 @@ namespace StandIn
         /// </summary>
         private static Queue<Script> untickedThisFrame;
         private static string previousHelpText;
-        private static int untrackedSounds;
 
         static Host()
         {
@@ -50,8 +49,7 @@ namespace StandIn
         public static readonly HashSet<string> AudioBanks = new HashSet<string>();
 
         /// <summary>
-        /// Playing sounds by id: the entity each plays on, and its name. One played with id -1 is
-        /// kept below -1, under a key that no script holds.
+        /// Playing sounds by id: the entity each plays on, and its name.
         /// </summary>
         public static readonly Dictionary<int, Tuple<Entity, string>> Sounds = new Dictionary<int, Tuple<Entity, string>>();
 
@@ -94,7 +92,6 @@ namespace StandIn
             pressed.Clear();
             untickedThisFrame = null;
             previousHelpText = null;
-            untrackedSounds = 0;
             Entities.Clear();
             Blips.Clear();
             Ipls.Clear();
@@ -231,7 +228,7 @@ namespace StandIn
 
         internal static void PlaySound(int id, string name, Entity entity)
         {
-            Sounds[id != -1 ? id : -2 - untrackedSounds++] = Tuple.Create(entity, name);
+            Sounds[id] = Tuple.Create(entity, name);
         }
 
         internal static void Show(string kind, string text)

@@ -87,12 +87,9 @@ namespace GTA.Native
             Invoke(hash, arguments);
         }
 
-        /// <summary>
-        /// Calls the native and reads its result; a native that returns nothing gives default(T).
-        /// </summary>
         public static T Call<T>(Hash hash, params InputArgument[] arguments)
         {
-            return (T)(Invoke(hash, arguments) ?? default(T));
+            return (T)Invoke(hash, arguments);
         }
 
         private static object Invoke(Hash hash, InputArgument[] arguments)
